@@ -119,6 +119,7 @@ public class Scene
     {
         var layer = Shown("DiamondEffectLayer").AddComponent<DiamondEffectLayer>();
         layer.beamPrefab = Prefab("beam");
+        layer.beamPrefab.AddComponent<Actor>();
         layer.bombEffectPrefab = Prefab("bombEffect");
         return layer;
     }
@@ -211,12 +212,11 @@ public class Scene
             Host.MouseUp(button.transform.position);
         }
         else if (line.Trim() == "key up")
-        {
             Host.KeyDown(KeyCode.UpArrow);
-            Host.Frame(FRAME);
-        }
         else
             return false;
+        if (words[0] != "wait")
+            Host.Frame(FRAME);
         return true;
     }
 
@@ -267,7 +267,7 @@ public class Scene
             var text = new StringBuilder();
             for (int c = 0; c < label.transform.childCount; c++)
                 if (label.transform.GetChild(c).gameObject.activeSelf)
-                    text.Append(label.transform.GetChild(c).GetComponent<SpriteRenderer>().sprite.name);
+                    text.Append(label.transform.GetChild(c).name);
             labels[label.name] = text.ToString();
         }
         return labels;

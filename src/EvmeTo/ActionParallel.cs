@@ -26,7 +26,7 @@ namespace EvmeTo {
 			if (complete) return true;
 			complete = true;
 			try {
-				for (var a = 0, b = myActions.Count; a < b && actor != null; a++) {
+				for (int a = 0, b = myActions.Count; a < b && actor != null; a++) {
 					if (!myActions[a].Act (delta)) {
 						complete = false;
 					}

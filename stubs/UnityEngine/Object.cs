@@ -11,8 +11,15 @@ namespace UnityEngine
 
     public class Object
     {
-        public string name = "";
+        private string objectName = "";
         internal bool destroyed;
+
+        /// <summary>A component's name is its GameObject's, as in Unity.</summary>
+        public string name
+        {
+            get => this is Component c ? c.gameObject.objectName : objectName;
+            set { if (this is Component c) c.gameObject.objectName = value; else objectName = value; }
+        }
 
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
