@@ -25,15 +25,7 @@ public class Scene
         var scene = new Scene();
         new GameObject("Resolution").AddComponent<EvmeTo.Resolution>();
         var screen = new GameObject("GameScreen").AddComponent<GameScreen>();
-        var diamondLayer = scene.Board<DiamondLayer>();
-        diamondLayer.diamondPrefabs = scene.Gems();
-        diamondLayer.diamondColorPrefab = scene.Gem("diamond7");
-        diamondLayer.fireParticlePrefab = scene.Prefab("fireParticle");
-        diamondLayer.lineParticlePrefab = scene.Prefab("lineParticle");
-        diamondLayer.colorEffectPrefab = scene.Prefab("colorEffect");
-        diamondLayer.chooser = scene.chooser;
-        diamondLayer.lightningLayer = scene.Lightning();
-        diamondLayer.diamondEffectLayer = scene.Effects();
+        DiamondLayer diamondLayer = scene.Board<DiamondLayer>();
         var land = Shown("LandItemLayer").AddComponent<LandItemLayer>();
         land.dirtPrefab = scene.Land("dirt");
         land.goldPrefab = scene.Land("gold");
@@ -79,15 +71,7 @@ public class Scene
     public static Scene Backup()
     {
         var scene = new Scene();
-        var layer = scene.Board<DiamondLayerBackup>();
-        layer.diamondPrefabs = scene.Gems();
-        layer.diamondColorPrefab = scene.Gem("diamond7");
-        layer.fireParticlePrefab = scene.Prefab("fireParticle");
-        layer.lineParticlePrefab = scene.Prefab("lineParticle");
-        layer.colorEffectPrefab = scene.Prefab("colorEffect");
-        layer.chooser = scene.chooser;
-        layer.lightningLayer = scene.Lightning();
-        layer.diamondEffectLayer = scene.Effects();
+        scene.Board<DiamondLayerBackup>();
         return scene;
     }
 
@@ -98,14 +82,24 @@ public class Scene
         prefabs.SetActive(false);
     }
 
+    /// <summary>The board layer, DiamondLayer or DiamondLayerBackup, wired to its prefabs and layers (the two have the same fields).</summary>
     private T Board<T>() where T : Component
     {
-        var layer = Shown("DiamondLayer").AddComponent<T>();
-        var pulse = Shown("chooser", layer.transform);
+        var component = Shown("DiamondLayer").AddComponent<T>();
+        var pulse = Shown("chooser", component.transform);
         pulse.SetActive(false);
         pulse.AddComponent<Actor>();
         chooser = pulse.transform;
-        return layer;
+        dynamic layer = component;
+        layer.diamondPrefabs = Enumerable.Range(1, 6).Select(id => Gem("diamond" + id)).ToArray();
+        layer.diamondColorPrefab = Gem("diamond7");
+        layer.fireParticlePrefab = Prefab("fireParticle");
+        layer.lineParticlePrefab = Prefab("lineParticle");
+        layer.colorEffectPrefab = Prefab("colorEffect");
+        layer.chooser = chooser;
+        layer.lightningLayer = Lightning();
+        layer.diamondEffectLayer = Effects();
+        return component;
     }
 
     private LightningLayer Lightning()
@@ -123,8 +117,6 @@ public class Scene
         layer.bombEffectPrefab = Prefab("bombEffect");
         return layer;
     }
-
-    private GameObject[] Gems() => Enumerable.Range(1, 6).Select(id => Gem("diamond" + id)).ToArray();
 
     private GameObject Gem(string name)
     {
