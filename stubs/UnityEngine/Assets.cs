@@ -23,14 +23,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite();
         }
     }
 
@@ -62,7 +57,6 @@ namespace UnityEngine
         public void Play() { isPlaying = true; Print("play"); }
         public void Pause() { isPlaying = false; Print("pause"); }
         public void Stop() { isPlaying = false; Print("stop"); }
-        public void PlayOneShot(AudioClip clip) { PlayClipAtPoint(clip, transform.position); }
 
         private void Print(string what) { System.Console.WriteLine("audio: music " + what + " " + (clip != null ? clip.name : "")); }
 

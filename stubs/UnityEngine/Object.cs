@@ -108,8 +108,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -203,11 +201,6 @@ namespace UnityEngine
             if (!coroutine.done)
                 Host.coroutines.Add(coroutine);
             return coroutine;
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.coroutines.RemoveAll(c => c.owner == this);
         }
 
         public static void print(object message)
