@@ -155,6 +155,18 @@ public class BoardTests
     }
 
     [Fact]
+    public void DiggingColourLandLeavesAColourClearer()
+    {
+        // After seed 1's first lift, row 4 is "## ## ## CC ...": clearing the gem over it digs it.
+        var game = Arranged(1, "12341234", "34123412", "12341534", "34155455");
+        game.Run("swipe 3 6 left", "wait 5");
+        Assert.Equal("CC", game.Cell(4, 3));
+        game.SetGems("12341234", "34123412", "12361234", "34616412");
+        game.Run("swipe 2 3 down", "wait 0.5");
+        Assert.Equal("7 ", game.Cell(4, 3));
+    }
+
+    [Fact]
     public void HintMakesTwoNeighboursPulseThatMakeAMove()
     {
         var game = new TestGame(1);
