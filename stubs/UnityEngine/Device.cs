@@ -28,7 +28,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        private static string filePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "unity3d", "playerprefs");
+        private static string filePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.DoNotVerify), "unity3d", "playerprefs");
         private static Dictionary<string, string> values;
 
         /// <summary>The file the prefs are kept in; a test points it elsewhere.</summary>
