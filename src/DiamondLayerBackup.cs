@@ -110,7 +110,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         
     /// <summary>
     /// A drag is one move: input is switched off right away and comes back only after the cascade
-    /// settles in FillDiamonds. A drag off the board edge does no swap and leaves input off.
+    /// settles in FillDiamonds. A drag off the board edge does no swap and turns input back on.
     /// </summary>
     public void Diamond_MouseUp(int imatrix, int jmatrix, Diamond.Direct direct)
     {
@@ -125,18 +125,26 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
             case Diamond.Direct.TOP:
                 if (imatrix > 0)
                     SwapDiamonds(imatrix, jmatrix, imatrix - 1, jmatrix, true);
+                else
+                    inputEnabled = true;
                 break;
             case Diamond.Direct.BOTTOM:
                 if (imatrix < rows - 1)
                     SwapDiamonds(imatrix, jmatrix, imatrix + 1, jmatrix, true);
+                else
+                    inputEnabled = true;
                 break;
             case Diamond.Direct.LEFT:
                 if (jmatrix > 0)
                     SwapDiamonds(imatrix, jmatrix, imatrix, jmatrix - 1, true);
+                else
+                    inputEnabled = true;
                 break;
             case Diamond.Direct.RIGHT:
                 if (jmatrix < cols - 1)
                     SwapDiamonds(imatrix, jmatrix, imatrix, jmatrix + 1, true);
+                else
+                    inputEnabled = true;
                 break;
         }
     }

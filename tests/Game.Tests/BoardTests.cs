@@ -182,13 +182,13 @@ public class BoardTests
     }
 
     [Fact]
-    public void BackupBoardPlaysWithoutLandAndKeyUpLiftsItTwoRows()
+    public void BackupBoardPlaysAfterAnEdgeSwipeWithoutLandAndKeyUpLiftsItTwoRows()
     {
         var game = new TestGame(1, backup: true);
         game.Run("wait 3");
         game.SetGems("12341234", "34123412", "12341234", "34123412", "12341234", "34123412", "12341234", "55653412");
         var fives = Gems(game, 7, 0, 7, 1, 7, 3);
-        game.Run("swipe 7 2 right", "wait 5");
+        game.Run("swipe 0 0 up", "wait 1", "swipe 7 2 right", "wait 5");
         Assert.True(Gone(fives));
         var before = game.scene.Cells();
         Assert.All(before.Cast<string>(), c => Assert.Matches("^[1-6] $", c));
