@@ -172,7 +172,7 @@ public class Diamond : MonoBehaviour
     {
         if (diamondListener == null)
             return;
-        mouseDownPosition = Input.mousePosition;
+        mouseDownPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         diamondListener.Diamond_MouseDown(imatrix, jmatrix);
     }
 
@@ -183,7 +183,7 @@ public class Diamond : MonoBehaviour
     {
         if (diamondListener == null)
             return;
-        Vector3 drag = Input.mousePosition - mouseDownPosition;
+        Vector3 drag = Camera.main.ScreenToWorldPoint(Input.mousePosition) - mouseDownPosition;
         float half = Constants.SIZE / 2;
         if (Mathf.Abs(drag.x) >= Mathf.Abs(drag.y))
         {

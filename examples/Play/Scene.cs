@@ -78,6 +78,8 @@ public class Scene
     private Scene()
     {
         Host.Reset();
+        // Centred on the board, its view 10 units high over the 800x480 screen.
+        Shown("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 1.64f, -10);
         prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
     }

@@ -23,7 +23,14 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static void SetResolution(int width, int height, bool fullscreen) { }
+        public static int width { get; private set; } = 800;
+        public static int height { get; private set; } = 480;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
     }
 
     public static class PlayerPrefs

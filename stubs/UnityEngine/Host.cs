@@ -109,10 +109,11 @@ namespace UnityEngine
         /// <summary>
         /// The pointer goes down at a point of the world plane: OnMouseDown goes to the scripts of
         /// the active object whose BoxCollider2D holds it (the nearest in z, then the newest).
+        /// Input.mousePosition takes the point in screen pixels, through the main camera.
         /// </summary>
         public static void MouseDown(Vector3 point)
         {
-            Input.mousePosition = point;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(point);
             pressed = null;
             foreach (var go in objects)
             {
@@ -128,7 +129,7 @@ namespace UnityEngine
         /// <summary>The pointer comes up: OnMouseUp goes to the object that took the press.</summary>
         public static void MouseUp(Vector3 point)
         {
-            Input.mousePosition = point;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(point);
             if (pressed != null)
                 foreach (var behaviour in Behaviours(pressed))
                     Call(behaviour, "OnMouseUp");

@@ -66,8 +66,11 @@ public class BoardTests
     public void TapThenTapOnNeighbourSwaps()
     {
         var game = Arranged(1, "12341234", "55653412");
-        game.Run("tap 0 0");
-        Assert.Equal("1*", game.Cell(0, 0));
+        Host.MouseDown(Scene.Cell(0, 0));
+        Host.MouseUp(Scene.Cell(0, 0) + new Vector3(0.05f, 0.02f));
+        game.Run("wait 0.5");
+        Assert.Equal(("1*", "2 "), (game.Cell(0, 0), game.Cell(0, 1)));
+        Assert.DoesNotContain("audio: sound move", game.Printed());
         game.Run("tap 1 2");
         Assert.Equal("1 ", game.Cell(0, 0));
         Assert.Equal("6*", game.Cell(1, 2));
