@@ -587,6 +587,7 @@ SoundManager.PlaySound("thunder");
             for (int i = 0; i < eattens.Count; i++)
                 CreateSpecialDiamonds(eattens[i]);
         }
+        eateByColor = false;
         if (landItemLayer.CheckMoveUp())
             lightbar.Play("LightBar");
         // With no successful clear pending, the refill waits 0.3 s; otherwise it starts at once.

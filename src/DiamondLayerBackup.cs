@@ -532,6 +532,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
                 CreateSpecialDiamonds(eattens[i]);
             }
         }
+        eateByColor = false;
         
         StartCoroutine(FillDiamonds(Swaped ? 0 : 0.3f));
     }

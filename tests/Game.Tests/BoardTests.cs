@@ -134,6 +134,10 @@ public class BoardTests
         game.Run("wait 3");
         Assert.True(Gone(same) && Gone(clearer));
         Assert.Equal(0, bolts.childCount);
+        // The 1 over the cleared 6 falls into a row of four: a pass of its own, which leaves a bomb.
+        game = Arranged(1, "12341264", "34123472", "12541534", "11612355");
+        game.Run("swipe 1 6 up", "wait 3");
+        Assert.Equal((1, 0), (Marked(game, 'B'), Marked(game, 'L')));
     }
 
     [Fact]
