@@ -80,7 +80,7 @@ namespace EvmeTo {
 
 		public void AddActions (params Action[] actions) {
 			for (var a = 0; a < actions.Length; a++) {
-				myActions.Add (actions[a]);
+				addAction (actions[a]);
 			}
 		}
 

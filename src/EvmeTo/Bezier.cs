@@ -84,6 +84,9 @@ namespace EvmeTo {
 					if (looping >= 0) {
 						time = 0;
 						position = vects[0];
+					} else {
+						isFinish = true;
+						position = vects[vects.Length - 1];
 					}
 				}
 			}

@@ -32,6 +32,12 @@ public class EvmeToTests
         Assert.Equal(0, actor.getActionCounter());
         Host.Frame(0.25f);
         Assert.Equal(2, calls);
+        var later = new ActionSequence(new ActionRunnable(() => calls++));
+        actor.addAction(later);
+        later.AddActions(new ActionMoveTo(1, 1, 0.25f));
+        Host.Frame(0.25f);
+        Host.Frame(0.25f);
+        Assert.Equal("(1.00, 1.00, 0.00)", go.transform.localPosition.ToString());
     }
 
     [Fact]
@@ -106,5 +112,10 @@ public class EvmeToTests
         Assert.Equal("(4.00, 0.00)", seen[seen.Count - 1]);
         Assert.Equal(14, seen.Count);
         Assert.Equal(1, ran);
+        var limited = new BezierSequence(new Bezier(1, 0, true, Vector2.zero, end));
+        for (int i = 0; i < 20 && !limited.getFinish(); i++)
+            limited.action(0.25f);
+        Assert.True(limited.getFinish());
+        Assert.Equal("(4.00, 0.00)", limited.action(0.25f).ToString());
     }
 }
