@@ -27,7 +27,7 @@ public class DiamondLayer : MonoBehaviour, Diamond.IDiamondListener, LandItemLay
     /// Counts diamonds spawned by the last refill; a non-zero value makes FillDiamonds run another
     /// match pass instead of handing control back to the player.
     /// </summary>
-    private int Eatted = 0;
+    private int spawnedCount = 0;
 
     /// <summary>
     /// True while the player's swap has not yet produced a clear; if it is still true when the
@@ -260,7 +260,7 @@ public class DiamondLayer : MonoBehaviour, Diamond.IDiamondListener, LandItemLay
     {
         if (number > 0)
         {
-            Eatted = 0;
+            spawnedCount = 0;
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                 {
@@ -420,11 +420,11 @@ SoundManager.PlaySound("movefail");
                 // Throws if EattenIds is empty, so the pool must be refilled before a scan needs
                 // more tags than it holds.
                 int randomIndex = Random.Range(0, EattenIds.Count);
-                int id1 = EattenIds[randomIndex];
+                int eatid = EattenIds[randomIndex];
                 EattenIds.RemoveAt(randomIndex);
-                diamonds[imatrix, jmatrix].EatId = id1;
-                diamonds[imatrix, jmatrix - 1].EatId = id1;
-                diamonds[imatrix, jmatrix + 1].EatId = id1;
+                diamonds[imatrix, jmatrix].EatId = eatid;
+                diamonds[imatrix, jmatrix - 1].EatId = eatid;
+                diamonds[imatrix, jmatrix + 1].EatId = eatid;
             }
             diamonds[imatrix, jmatrix].CanEat = true;
             diamonds[imatrix, jmatrix - 1].CanEat = true;
@@ -458,11 +458,11 @@ SoundManager.PlaySound("movefail");
             else
             {
                 int randomIndex = Random.Range(0, EattenIds.Count);
-                int id1 = EattenIds[randomIndex];
+                int eatid = EattenIds[randomIndex];
                 EattenIds.RemoveAt(randomIndex);
-                diamonds[imatrix, jmatrix].EatId = id1;
-                diamonds[imatrix - 1, jmatrix].EatId = id1;
-                diamonds[imatrix + 1, jmatrix].EatId = id1;
+                diamonds[imatrix, jmatrix].EatId = eatid;
+                diamonds[imatrix - 1, jmatrix].EatId = eatid;
+                diamonds[imatrix + 1, jmatrix].EatId = eatid;
             }
             diamonds[imatrix, jmatrix].CanEat = true;
             diamonds[imatrix - 1, jmatrix].CanEat = true;
@@ -688,32 +688,31 @@ SoundManager.PlaySound("thunder");
         }
         else if (eatten.Count >= 5)
         {
-            // "col" is true when all cells share x, meaning the same row.
-            bool col = true;
+            bool sameRow = true;
             for (int i = 1; i < eatten.Count; i++)
             {
                 if (eatten[0].x != eatten[i].x)
                 {
-                    col = false;
+                    sameRow = false;
                     break;
                 }
             }
-            if (col == true)
+            if (sameRow == true)
             {
                 CreateColorDiamond(eatten);
             }
             else
             {
-                bool row = true;
+                bool sameColumn = true;
                 for (int i = 1; i < eatten.Count; i++)
                 {
                     if (eatten[0].y != eatten[i].y)
                     {
-                        row = false;
+                        sameColumn = false;
                         break;
                     }
                 }
-                if (row == true)
+                if (sameColumn == true)
                 {
                     CreateColorDiamond(eatten);
                 }
@@ -765,8 +764,8 @@ SoundManager.PlaySound("thunder");
     private void CreateColorDiamond(List<Point> eatten)
     {
         // Middle cell of the group, for example index 2 of 5.
-        int id = eatten.Count / 2;
-        Point point = eatten[id];
+        int index = eatten.Count / 2;
+        Point point = eatten[index];
         CreateEatDiamondSpecialEffect(eatten, point);
         CreateColorDiamond(point.x, point.y);
     }
@@ -867,7 +866,7 @@ SoundManager.PlaySound("thunder");
             MoveDownOneCol(j, fallTime);
         for (int j = 0; j < cols; j++)
             SpawnDiamondOneCol(j, fallTime);
-        if (Eatted > 0)
+        if (spawnedCount > 0)
         {
             // The 0.1 s margin lets the 0.3 s fall finish before matches are read.
             StartCoroutine(CheckEatAfterSpawns(fallTime + 0.1f));
@@ -911,7 +910,7 @@ SoundManager.PlaySound("thunder");
     private IEnumerator CheckEatAfterSpawns(float delayTime)
     {
         yield return new WaitForSeconds(delayTime);
-        Eatted = 0;
+        spawnedCount = 0;
         EattenIds.Clear();
         for (int i = 1; i < 15; i++)
             EattenIds.Add(i);
@@ -1186,7 +1185,7 @@ SoundManager.PlaySound("thunder");
                 this.diamonds[i, jmatrix] = diamond;
                 imatrix--;
 
-                Eatted++;
+                spawnedCount++;
             }
         }
     }

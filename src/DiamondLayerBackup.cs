@@ -21,7 +21,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
     private Diamond[,] diamonds;
     private int rows;
     private int cols;
-    private int Eatted;
+    private int spawnedCount;
     private bool Swaped;
     private bool inputEnabled;
     private bool oneSelected;
@@ -199,7 +199,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
     {       
         if (number > 0)
         {
-            Eatted = 0;
+            spawnedCount = 0;
             
             for (int i = 0; i < rows; i++)
             {
@@ -319,12 +319,12 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         
         int i = diamond.imatrix;
         int j = diamond.jmatrix;
-        int idnew = diamond.id;
+        int id = diamond.id;
               
         int count = 0;
-        if (j > 0 && diamonds[i, j-1] != null && diamonds[i, j-1].id == idnew)        
+        if (j > 0 && diamonds[i, j-1] != null && diamonds[i, j-1].id == id)        
             count += 1;
-        if (j < cols - 1 && diamonds[i, j + 1] != null && diamonds[i, j + 1].id == idnew)        
+        if (j < cols - 1 && diamonds[i, j + 1] != null && diamonds[i, j + 1].id == id)        
             count += 1;
         
         // Two matching neighbours mean a run of three centred here, so j-1 and j+1 are both in
@@ -333,33 +333,33 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         {
             if (diamonds[i, j].EatId != 0)
             {
-                int id = diamonds[i, j].EatId;
-                diamonds[i, j - 1].EatId = id;
-                diamonds[i, j + 1].EatId = id;
+                int eatid = diamonds[i, j].EatId;
+                diamonds[i, j - 1].EatId = eatid;
+                diamonds[i, j + 1].EatId = eatid;
             }
             else if (diamonds[i, j - 1].EatId != 0)
             {
-                int id = diamonds[i, j - 1].EatId;
-                diamonds[i, j].EatId = id;
-                diamonds[i, j + 1].EatId = id;
+                int eatid = diamonds[i, j - 1].EatId;
+                diamonds[i, j].EatId = eatid;
+                diamonds[i, j + 1].EatId = eatid;
             }
             else if (diamonds[i, j+1].EatId != 0)
             {
-                int id = diamonds[i, j + 1].EatId;
-                diamonds[i, j - 1].EatId = id;
-                diamonds[i, j].EatId = id;
+                int eatid = diamonds[i, j + 1].EatId;
+                diamonds[i, j - 1].EatId = eatid;
+                diamonds[i, j].EatId = eatid;
             }
             else
             {
                 // A fresh group id is drawn without repeats from the pool of 1 to 14 filled in
                 // CheckEatAfterSpawns; the pool is not refilled in Diamond_SwapFinish.
                 int index = Random.Range(0, EattenIds.Count);
-                int id = EattenIds[index];
+                int eatid = EattenIds[index];
                 EattenIds.RemoveAt(index);
 
-                diamonds[i, j].EatId = id;
-                diamonds[i, j - 1].EatId = id;
-                diamonds[i, j + 1].EatId = id;
+                diamonds[i, j].EatId = eatid;
+                diamonds[i, j - 1].EatId = eatid;
+                diamonds[i, j + 1].EatId = eatid;
             }    
 
             diamonds[i, j].CanEat = true;
@@ -368,40 +368,40 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         }
 
         count = 0;
-        if (i > 0 && diamonds[i-1, j] != null && diamonds[i-1, j].id == idnew)
+        if (i > 0 && diamonds[i-1, j] != null && diamonds[i-1, j].id == id)
             count += 1;
-        if (i < rows - 1 && diamonds[i+1, j] != null && diamonds[i + 1, j].id == idnew)
+        if (i < rows - 1 && diamonds[i+1, j] != null && diamonds[i + 1, j].id == id)
             count += 1;
         
         if (count == 2)
         {
             if (diamonds[i, j].EatId != 0)
             {
-                int id = diamonds[i, j].EatId;
-                diamonds[i-1, j].EatId = id;
-                diamonds[i+1, j].EatId = id;
+                int eatid = diamonds[i, j].EatId;
+                diamonds[i-1, j].EatId = eatid;
+                diamonds[i+1, j].EatId = eatid;
             }
             else if (diamonds[i - 1, j].EatId != 0)
             {
-                int id = diamonds[i - 1, j].EatId;
-                diamonds[i, j].EatId = id;
-                diamonds[i + 1, j].EatId = id;
+                int eatid = diamonds[i - 1, j].EatId;
+                diamonds[i, j].EatId = eatid;
+                diamonds[i + 1, j].EatId = eatid;
             }
             else if (diamonds[i+1, j].EatId != 0)
             {
-                int id = diamonds[i + 1, j].EatId;
-                diamonds[i-1, j].EatId = id;
-                diamonds[i, j].EatId = id;
+                int eatid = diamonds[i + 1, j].EatId;
+                diamonds[i-1, j].EatId = eatid;
+                diamonds[i, j].EatId = eatid;
             }
             else
             {
                 int index = Random.Range(0, EattenIds.Count);
-                int id = EattenIds[index];
+                int eatid = EattenIds[index];
                 EattenIds.RemoveAt(index);
 
-                diamonds[i, j].EatId = id;
-                diamonds[i - 1, j].EatId = id;
-                diamonds[i + 1, j].EatId = id;
+                diamonds[i, j].EatId = eatid;
+                diamonds[i - 1, j].EatId = eatid;
+                diamonds[i + 1, j].EatId = eatid;
             }            
 
             diamonds[i, j].CanEat = true;
@@ -626,31 +626,31 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         }
         else if (eatten.Count >= 5)
         {   
-            bool isVertical = true;            
+            bool sameRow = true;            
             for (int i = 1; i < eatten.Count; i++)
             {
                 if (eatten[0].x != eatten[i].x)
                 {
-                    isVertical = false;
+                    sameRow = false;
                     break;
                 }
             }
-            if (isVertical)
+            if (sameRow)
             {
                 CreateColorDiamond(eatten);
             }
             else
             {
-                bool isHorizontal = true;
+                bool sameColumn = true;
                 for (int i = 1; i < eatten.Count; i++)
                 {
                     if (eatten[0].y != eatten[i].y)
                     {
-                        isHorizontal = false;
+                        sameColumn = false;
                         break;
                     }
                 }
-                if (isHorizontal)
+                if (sameColumn)
                 {
                     CreateColorDiamond(eatten);
                 }
@@ -664,8 +664,8 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
         {
             for (int i = 0; i < eatten.Count; i++)
             {
-                Point diamond = eatten[i];
-                CreateDiamondEffect(diamond.x, diamond.y, diamond.id);
+                Point point = eatten[i];
+                CreateDiamondEffect(point.x, point.y, point.id);
             }
         }
     }
@@ -802,9 +802,8 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
             SpawnDiamondOneCol(j, fallTime);
         }
 
-        // Eatted counts spawned gems; any spawn may form new matches, so input returns only once a
-        // pass spawns nothing.
-        if (Eatted > 0)
+        // Any spawned gem may form new matches, so input returns only once a pass spawns nothing.
+        if (spawnedCount > 0)
         {
             StartCoroutine(CheckEatAfterSpawns(fallTime + 0.1f));
         }
@@ -824,7 +823,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
     {
         yield return new WaitForSeconds(delayTime);
 
-        Eatted = 0;
+        spawnedCount = 0;
         EattenIds.Clear();
         // Group id pool is 1 to 14; 0 is kept to mean "no group yet".
         for (int i = 1; i < 15; i++)
@@ -877,16 +876,16 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
     {
         // New gems start above the board, one step higher each (-1, -2, ...), so they land
         // stacked.
-        int idNew = -1;
+        int imatrix = -1;
         for (int i = rows - 1; i >= 0; i--)
         {            
             if (diamonds[i, jmatrix] == null)
             {
-                Diamond d = CreateDiamond(idNew, jmatrix, getDiamondIdRandom());
+                Diamond d = CreateDiamond(imatrix, jmatrix, getDiamondIdRandom());
                 d.FallTo(i, jmatrix, duration);
                 diamonds[i, jmatrix] = d;
-                idNew -= 1;
-                Eatted += 1;
+                imatrix -= 1;
+                spawnedCount += 1;
             }
         }
     }
