@@ -85,18 +85,17 @@ public class DiamondLayer : MonoBehaviour, Diamond.IDiamondListener, LandItemLay
     /// </summary>
     public void Init()
     {
-        this.rows = 8;
-        this.cols = 8;
+        this.rows = Constants.ROWS;
+        this.cols = Constants.COLS;
         this.diamonds = new Diamond[rows, cols];
         int imatrix = -1;
         for (int i = 0; i < rows; i++)
         {
             for (int j = 0; j < cols; j++)
             {
-                int id;
                 // Random.Range with int bounds excludes the upper bound, so ids are 1 to 6; id 7
                 // is reserved for the colour-clearer.
-                id = Random.Range(1, 7);
+                int id = Random.Range(1, 7);
                 Diamond diamond = CreateDiamond(imatrix, j, id);
                 diamond.FallTo(i, j, 0.6f);
 
@@ -497,7 +496,6 @@ SoundManager.PlaySound("movefail");
             eattens.Add(new List<Point>());
         List<Point> eattenBombs = new List<Point>();
         List<Point> eattenLines = new List<Point>();
-        List<Point> effectList = new List<Point>();
         for (int i = 0; i < rows; i++)
             for (int j = 0; j < cols; j++)
             {
@@ -506,8 +504,7 @@ SoundManager.PlaySound("movefail");
                     int id = this.diamonds[i, j].id;
                     bool drag = this.diamonds[i, j].IsDragged;
                     int eatid = this.diamonds[i, j].EatId;
-                    bool isSpecial = this.diamonds[i, j].IsSpecial;
-                    if (isSpecial == true)
+                    if (this.diamonds[i, j].IsSpecial == true)
                     {
                         if (this.diamonds[i, j].IsDiamondBomb == true)
                         {
@@ -539,7 +536,6 @@ SoundManager.PlaySound("thunder");
                     Destroy(this.diamonds[i, j].gameObject);
                     this.diamonds[i, j] = null;
                     landItemLayer.DiamondEatten(i, j);
-                    effectList.Add(new Point(i, j, id));
 
                     for (int k = 0; k < eattens.Count; k++)
                     {
@@ -614,30 +610,29 @@ SoundManager.PlaySound("thunder");
                 int id = this.diamonds[point.x, point.y].id;
                 if (this.diamonds[point.x, point.y].IsSpecial == true)
                 {
-                    int id1 = this.diamonds[point.x, point.y].id;
                     if (this.diamonds[point.x, point.y].IsDiamondBomb == true)
                     {
                         this.diamondEffectLayer.CreateBombEffect(Diamond.CalculatePosition(point.x, point.y), 0.3f);
                         SoundManager.PlaySound("bomb_effect");
-                        eattenBombs.Add(new Point(point.x, point.y - 1, id1));
-                        eattenBombs.Add(new Point(point.x - 1, point.y - 1, id1));
-                        eattenBombs.Add(new Point(point.x + 1, point.y - 1, id1));
+                        eattenBombs.Add(new Point(point.x, point.y - 1, id));
+                        eattenBombs.Add(new Point(point.x - 1, point.y - 1, id));
+                        eattenBombs.Add(new Point(point.x + 1, point.y - 1, id));
 
-                        eattenBombs.Add(new Point(point.x - 1, point.y, id1));
-                        eattenBombs.Add(new Point(point.x + 1, point.y, id1));
+                        eattenBombs.Add(new Point(point.x - 1, point.y, id));
+                        eattenBombs.Add(new Point(point.x + 1, point.y, id));
 
-                        eattenBombs.Add(new Point(point.x, point.y + 1, id1));
-                        eattenBombs.Add(new Point(point.x - 1, point.y + 1, id1));
-                        eattenBombs.Add(new Point(point.x + 1, point.y + 1, id1));
+                        eattenBombs.Add(new Point(point.x, point.y + 1, id));
+                        eattenBombs.Add(new Point(point.x - 1, point.y + 1, id));
+                        eattenBombs.Add(new Point(point.x + 1, point.y + 1, id));
                     }
                     else if (this.diamonds[point.x, point.y].IsDiamondLine == true)
                     {
                         CreateDiamondLineEffect(point.x, point.y, 0.3f);
                         SoundManager.PlaySound("thunder");
                         for (int k = 0; k < cols; k++)
-                            eattenLines.Add(new Point(point.x, k, id1));
+                            eattenLines.Add(new Point(point.x, k, id));
                         for (int k = 0; k < rows; k++)
-                            eattenLines.Add(new Point(k, point.y, id1));
+                            eattenLines.Add(new Point(k, point.y, id));
                     }
                 }
                 Destroy(this.diamonds[point.x, point.y].gameObject);
@@ -662,8 +657,6 @@ SoundManager.PlaySound("thunder");
     /// </summary>
     private void CreateDiamondEffect(int i, int j, int id)
     {
-        Vector3 pos = Diamond.CalculatePosition(i, j);
-
         GameObject diamondObj = Instantiate((id == 7) ? diamondColorPrefab : diamondPrefabs[id - 1]) as GameObject;
         diamondObj.name = "Diamond";
 
@@ -1177,8 +1170,7 @@ SoundManager.PlaySound("thunder");
         {
             if (this.diamonds[i, jmatrix] == null)
             {
-                int id;
-                id = getDiamondIdRandom();
+                int id = getDiamondIdRandom();
                 Diamond diamond = CreateDiamond(imatrix, jmatrix, id);
                 diamond.FallTo(i, jmatrix, duration);
 

@@ -38,8 +38,8 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
 
     public void Init()
     {
-        rows = 8;
-        cols = 8;
+        rows = Constants.ROWS;
+        cols = Constants.COLS;
 
         diamonds = new Diamond[rows, cols];
         
@@ -444,7 +444,6 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
 
         List<Point> eattenBombs = new List<Point>();
         List<Point> eattenLines = new List<Point>();       
-        List<Point> effectList = new List<Point>(); 
         for (int i = 0; i < rows; i++)
         {
             for (int j = 0; j < cols; j++)
@@ -455,8 +454,7 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
                     bool drag = diamonds[i, j].IsDragged;
                     int eatid = diamonds[i, j].EatId;
 
-                    bool isSpecial = diamonds[i, j].IsSpecial;
-                    if (isSpecial)
+                    if (diamonds[i, j].IsSpecial)
                     {
                         if (diamonds[i, j].IsDiamondBomb)
                         {   
@@ -484,8 +482,6 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
                     
                     Destroy(diamonds[i, j].gameObject);
                     diamonds[i, j] = null;
-                    
-                    effectList.Add(new Point(i, j, id));
                     
                     // Each gem joins the first empty list or the list whose first gem has the same
                     // id and EatId, so every list holds one match group.
@@ -559,26 +555,25 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
 
                     if (diamonds[p.x, p.y].IsSpecial)
                     {
-                        int eatid = diamonds[p.x, p.y].id;
                         if (diamonds[p.x, p.y].IsDiamondBomb)
                         {
                             diamondEffectLayer.CreateBombEffect(Diamond.CalculatePosition(p.x, p.y), 0.3f);
-                            eattenBombs.Add(new Point(p.x, p.y - 1, eatid));
-                            eattenBombs.Add(new Point(p.x - 1, p.y - 1, eatid));
-                            eattenBombs.Add(new Point(p.x + 1, p.y - 1, eatid));
-                            eattenBombs.Add(new Point(p.x - 1, p.y, eatid));
-                            eattenBombs.Add(new Point(p.x + 1, p.y, eatid));
-                            eattenBombs.Add(new Point(p.x, p.y + 1, eatid));
-                            eattenBombs.Add(new Point(p.x - 1, p.y + 1, eatid));
-                            eattenBombs.Add(new Point(p.x + 1, p.y + 1, eatid));
+                            eattenBombs.Add(new Point(p.x, p.y - 1, id));
+                            eattenBombs.Add(new Point(p.x - 1, p.y - 1, id));
+                            eattenBombs.Add(new Point(p.x + 1, p.y - 1, id));
+                            eattenBombs.Add(new Point(p.x - 1, p.y, id));
+                            eattenBombs.Add(new Point(p.x + 1, p.y, id));
+                            eattenBombs.Add(new Point(p.x, p.y + 1, id));
+                            eattenBombs.Add(new Point(p.x - 1, p.y + 1, id));
+                            eattenBombs.Add(new Point(p.x + 1, p.y + 1, id));
                         }
                         else if (diamonds[p.x, p.y].IsDiamondLine)
                         {
                             CreateDiamondLineEffect(p.x, p.y, 0.3f);
                             for (int i = 0; i < cols; i++)
-                                eattenLines.Add(new Point(p.x, i, eatid));
+                                eattenLines.Add(new Point(p.x, i, id));
                             for (int i = 0; i < rows; i++)
-                                eattenLines.Add(new Point(i, p.y, eatid));
+                                eattenLines.Add(new Point(i, p.y, id));
                         }
                     }
 
@@ -604,7 +599,6 @@ public class DiamondLayerBackup : MonoBehaviour, Diamond.IDiamondListener, Light
 
     private void CreateDiamondEffect(int i, int j, int id)
     {
-        Vector3 v = Diamond.CalculatePosition(i, j);
         GameObject diamondGO = (GameObject)Instantiate(id != 7 ? this.diamondPrefabs[id - 1] : this.diamondColorPrefab);
         diamondGO.name = "Diamond";
         diamondGO.transform.parent = transform;
