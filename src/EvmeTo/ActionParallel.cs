@@ -25,21 +25,17 @@ namespace EvmeTo {
 		public override bool Act (float delta) {
 			if (complete) return true;
 			complete = true;
-			try {
-				for (int a = 0, b = myActions.Count; a < b && actor != null; a++) {
-					if (!myActions[a].Act (delta)) {
-						complete = false;
-					}
-					// If the actor was cleared during a child's Act, report done and skip the
-					// remaining children.
-					if (actor == null) {
-						return true;
-					}
+			for (int a = 0, b = myActions.Count; a < b && actor != null; a++) {
+				if (!myActions[a].Act (delta)) {
+					complete = false;
 				}
-				return complete;
-			} finally {
-
+				// If the actor was cleared during a child's Act, report done and skip the
+				// remaining children.
+				if (actor == null) {
+					return true;
+				}
 			}
+			return complete;
 		}
 		/// <summary>
 		/// Children added after setActor get the current actor here; earlier ones get it in
@@ -53,7 +49,6 @@ namespace EvmeTo {
 
 		}
 		public override void setActor (Actor actor) {
-			List<Action> actions = myActions;
 			for (int i = 0, n = myActions.Count; i < n; i++) {
 				myActions[i].setActor (actor);
 			}
@@ -62,7 +57,6 @@ namespace EvmeTo {
 
 		public override void restart () {
 			complete = false;
-			List<Action> actions = myActions;
 			for (int i = 0, n = myActions.Count; i < n; i++) {
 				myActions[i].restart ();
 			}
@@ -90,16 +84,12 @@ namespace EvmeTo {
 		/// </summary>
 		public override bool Act (float delta) {
 			if (index >= myActions.Count) return true;
-			try {
-				if (myActions[index].Act (delta)) {
-					if (actor == null) return true;
-					index++;
-					if (index >= myActions.Count) return true;
-				}
-				return false;
-			} finally {
-
+			if (myActions[index].Act (delta)) {
+				if (actor == null) return true;
+				index++;
+				if (index >= myActions.Count) return true;
 			}
+			return false;
 		}
 
 		public override void restart () {

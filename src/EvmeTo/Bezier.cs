@@ -13,7 +13,6 @@ namespace EvmeTo {
 		private float time;
 		private bool isFinish;
 		private int loop;
-		private Vector2 p;
 
 		/// <summary>
 		/// vects[0] is read here, so an empty array throws. Any looping below 0 repeats forever and
@@ -57,8 +56,7 @@ namespace EvmeTo {
 			if (!isFinish) {
 				time += delta;
 				// t can exceed 1 on the frame that crosses the end.
-				p = update (time / duration);
-				position = p;
+				position = update (time / duration);
 			}
 
 			if (!limit) {
@@ -140,8 +138,7 @@ namespace EvmeTo {
 			return giaithua;
 		}
 		private int tohop (int k, int n) {
-			int tohop = giaithua (n) / ((giaithua (k) * giaithua (n - k)));
-			return tohop;
+			return giaithua (n) / (giaithua (k) * giaithua (n - k));
 		}
 	}
 
