@@ -42,7 +42,7 @@ namespace UnityEngine
 
         internal bool Contains(Vector3 point)
         {
-            Vector3 scale = transform.lossyScale, centre = transform.position + (Vector3)offset;
+            Vector3 scale = transform.lossyScale, centre = transform.position + offset;
             return Mathf.Abs(point.x - centre.x) <= Mathf.Abs(size.x * scale.x) / 2 && Mathf.Abs(point.y - centre.y) <= Mathf.Abs(size.y * scale.y) / 2;
         }
     }
