@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The board (issue 4), played through the scene with typed commands. Boards are arranged with
+/// The board, played through the scene with typed commands. Boards are arranged with
 /// SetGems after the start; the gems that fall in afterwards come from the seed.
 /// </summary>
 public class BoardTests
