@@ -776,9 +776,9 @@ SoundManager.PlaySound("thunder");
         diamond.addDiamondListener(this);
 
         this.diamonds[imatrix, jmatrix] = diamond;
-        GameObject colorEffec = Instantiate(colorEffectPrefab) as GameObject;
-        colorEffec.transform.parent = diamondObj.transform;
-        colorEffec.transform.localPosition = new Vector3(0, 0, 2);
+        GameObject colorEffect = Instantiate(colorEffectPrefab) as GameObject;
+        colorEffect.transform.parent = diamondObj.transform;
+        colorEffect.transform.localPosition = new Vector3(0, 0, 2);
     }
 
     /// <summary>
